@@ -185,7 +185,7 @@ namespace GameInfo
 
             if(key == Keys.Configuration && value != Configurations.Release && value != Configurations.Debug)
             {
-                LastError = string.Format("Type value '{0}' is not supported. Must be one of these: '{1}' '{2}'", value, Configurations.Release, Configurations.Debug);
+                LastError = string.Format("Configuration value '{0}' is not supported. Must be one of these: '{1}' '{2}'", value, Configurations.Release, Configurations.Debug);
                 return false;
             }
 
